@@ -134,12 +134,14 @@ namespace Dratara.Infrastructure.Device.RVOS.Client
             _ftp = new FtpClient(_address, _user, _password)
             {
                 Port = _port,
+                Config = {
                 DataConnectionType = FtpDataConnectionType.PASV,
                 DownloadDataType = FtpDataType.Binary,
                 UploadDataType = FtpDataType.Binary,
                 ConnectTimeout = 2000, //[ms]
                 DataConnectionReadTimeout = 2000, //[ms]
                 ReadTimeout = 2000  //[ms]
+                }
             };
             _ftp.Connect();
         }

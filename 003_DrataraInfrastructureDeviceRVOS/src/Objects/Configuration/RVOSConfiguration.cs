@@ -107,8 +107,8 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.Configuration
                     {
                         // A credential index is held as three BCD bytes, so 01 23 45 gives 1 ×
                         // 10000 + 23 × 100 + 45 = 12345.
-                        uint index = RVOSUtils.BCDToDecimal(header[1])*10000;
-                        index += RVOSUtils.BCDToDecimal(header[2]) * 100;
+                        uint index = RVOSUtils.BCDToDecimal(header[1])*(uint)10000;
+                        index += RVOSUtils.BCDToDecimal(header[2]) * (uint)100;
                         index += RVOSUtils.BCDToDecimal(header[3]);
 
                         var rVOSFile = new RVOSFile

@@ -79,40 +79,4 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.Credential
             return Serialize();
         }
     }
-
-    public enum ToggleFunctionPrivileges
-    {
-        TOGGLE_FUNCTION_NONE = 0, 
-        TOGGLE_FUNCTION_ACTIVE = 1,
-    }
-
-    public enum UnlockTime
-    {
-        UNLOCK_TIME_DEFAULT = 0,
-        UNLOCK_TIME_EXTENDED = 1,
-    }
-
-    public enum OfficeCardPrivileges
-    {
-        OFFICE_CARD_DISABLED = 0,
-        OFFICE_CARD_ENABLED = 1,
-    }
-
-    public enum BlockingCardPrivileges
-    {
-        BLOCKING_CARD_DISABLED = 0,
-        BLOCKING_CARD_ENABLED = 1,
-    }
-
-    public enum FastBlockingPrivileges
-    {
-        FAST_BLOCKING_DISABLED = 0,
-        FAST_BLOCKING_ENABLED = 1,
-    }
-
-    public enum AccessMatchingPrivileges
-    {
-        ACCESS_IDENTIFIED_BY_READER = 0,
-        ACCESS_ACCORDING_TO_DOOR_ID = 1,
-    }
 }
