@@ -1,8 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using MQTTnet;
-using MQTTnet.Client;
-using MQTTnet.Diagnostics;
+using MQTTnet.Diagnostics.Logger;
 using MQTTnet.Extensions.ManagedClient;
 using MQTTnet.Protocol;
 using NLog;
@@ -13,7 +12,7 @@ namespace Dratara.Infrastructure.Communication.Mqtt.Server
     {
         #region Fields
 
-        private readonly MqttFactory _mqttFactory;
+        private readonly MqttClientFactory _mqttFactory;
 
         private readonly MqttNetEventLogger _clientLogger = new MqttNetEventLogger("client");
         private static readonly Logger MQTT_CLIENT_LOGGER = CommunicationLogManager.GetLogger(LogSource.MQTT_CLIENT);
@@ -59,7 +58,7 @@ namespace Dratara.Infrastructure.Communication.Mqtt.Server
                 }
             };
 
-            _mqttFactory = new MqttFactory();
+            _mqttFactory = new MqttClientFactory();
         }
 
         #endregion
@@ -114,11 +113,11 @@ namespace Dratara.Infrastructure.Communication.Mqtt.Server
                     .WithCredentials("default_user", _password);
 
             if (_useTls)
-                optionsBuilder.WithTls(parameters =>
+                optionsBuilder.WithTlsOptions(new MqttClientTlsOptions
                 {
-                    parameters.UseTls = true;
-                    parameters.SslProtocol = System.Security.Authentication.SslProtocols.Tls12;
-                    parameters.CertificateValidationHandler = x => true;
+                    UseTls = true,
+                    SslProtocol = System.Security.Authentication.SslProtocols.Tls12,
+                    CertificateValidationHandler = x => true
                 });
 
             return optionsBuilder;

@@ -6,8 +6,8 @@ using System.Threading.Tasks;
 using MQTTnet.Server;
 using NLog;
 using Dratara.Infrastructure.Cryptography;
-using MqttNetEventLogger = MQTTnet.Diagnostics.MqttNetEventLogger;
-using MqttNetLogLevel = MQTTnet.Diagnostics.MqttNetLogLevel;
+using MqttNetEventLogger = MQTTnet.Diagnostics.Logger.MqttNetEventLogger;
+using MqttNetLogLevel = MQTTnet.Diagnostics.Logger.MqttNetLogLevel;
 
 namespace Dratara.Infrastructure.Communication.Mqtt.Server
 {
@@ -20,7 +20,7 @@ namespace Dratara.Infrastructure.Communication.Mqtt.Server
         private readonly bool _useTls;
 
         private MqttServer _server;
-        private readonly MQTTnet.MqttFactory _mqttFactory;
+        private readonly MqttServerFactory _mqttFactory;
 
 
 
@@ -61,7 +61,7 @@ namespace Dratara.Infrastructure.Communication.Mqtt.Server
                 }
             };
 
-            _mqttFactory = new MQTTnet.MqttFactory(_serverLogger);
+            _mqttFactory = new MqttServerFactory(_serverLogger);
         }
 
 
@@ -81,7 +81,7 @@ namespace Dratara.Infrastructure.Communication.Mqtt.Server
                     .WithEncryptedEndpoint()
                     .WithEncryptedEndpointBoundIPAddress(IPAddress.Parse(_address))
                     .WithEncryptedEndpointPort(_port)
-                    .WithEncryptionCertificate(certificate.Export(X509ContentType.Pfx), (IMqttServerCertificateCredentials)null)
+                    .WithEncryptionCertificate(certificate)
                     .WithEncryptionSslProtocol(SslProtocols.Tls12);
 
                 return StartServerAsync(builder);
