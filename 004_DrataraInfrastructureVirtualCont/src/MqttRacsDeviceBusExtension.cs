@@ -5,7 +5,8 @@ using Dratara.Infrastructure.VirtualController.Racs4Mqtt.Cov;
 using Dratara.Infrastructure.VirtualController.Racs4Mqtt.Command;
 using Dratara.Infrastructure.VirtualController.Racs4Mqtt.Control;
 using Dratara.Infrastructure.VirtualController.Racs4Mqtt.Heartbeat;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
 
 namespace Dratara.Infrastructure.VirtualController.Elevator.CallInterface
 {
