@@ -24,7 +24,7 @@ using System.Threading;
 
 namespace Dratara.Infrastructure.Device.RVOS
 {
-    public class RVOSDrataraDevice : IRVOSDrataraDevice, IDisposable
+    public class RVOSDrataraDevice : IRVOSDrataraDevice, IDrataraDevice, IDisposable
     {
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
 
@@ -1255,6 +1255,31 @@ namespace Dratara.Infrastructure.Device.RVOS
         }
 
         #endregion IRVOSDrataraDevice implementation
+
+        #region IDrataraDevice implementation
+
+        public string FullName => RVOSDrataraDeviceFactory.DeviceInfo.FullName;
+
+        public IConnectionParameters ConnectionParameters => new RVOSConnectionParameters(_address, _port, _user, _password, BitConverter.ToString(_key ?? new byte[0]).Replace("-", string.Empty));
+
+        /// <summary>
+        /// The device's signature is its firmware version.
+        /// </summary>
+        public string GetSygnature() => GetVersion();
+
+        public bool IsOpen() => _rvosClient != null && _rvosClient.IsConnected;
+
+        /// <summary>
+        /// Authenticates with the key, then reads the whole configuration.
+        /// </summary>
+        public IConfiguration ReadConfiguration()
+        {
+            if (!Authenticate())
+                throw new RVOSDrataraDeviceException("The device refused the key.");
+            return GetConfiguration();
+        }
+
+        #endregion IDrataraDevice implementation
 
         #region IDisposable implementation
 

@@ -119,6 +119,8 @@ namespace Dratara.Infrastructure.Device.RVOS.Client
             return null;
         }
 
+        public bool IsConnected => _ftp != null && _ftp.IsConnected;
+
         public void Dispose()
         {
             _ftp.Disconnect();

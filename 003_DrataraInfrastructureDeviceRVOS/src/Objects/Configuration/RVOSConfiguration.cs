@@ -5,10 +5,11 @@ using Dratara.Infrastructure.Device.RVOS.Objects.Credential;
 using Dratara.Infrastructure.Device.RVOS.Objects.DeviceParameters;
 using Dratara.Infrastructure.Device.RVOS.Objects.Schedule;
 using Dratara.Infrastructure.Device.RVOS.Utils;
+using Dratara.Infrastructure.Device;
 
 namespace Dratara.Infrastructure.Device.RVOS.Objects.Configuration
 {
-    public class RVOSConfiguration : RVOSObject, IRVOSObject
+    public class RVOSConfiguration : RVOSObject, IRVOSObject, IConfiguration
     {
         public IList<RVOSCredential> Credentials;
 
