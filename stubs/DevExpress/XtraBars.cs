@@ -282,8 +282,8 @@ namespace DevExpress.XtraBars
         /// <summary>Builds the menu and status strips anew from the bars.</summary>
         public void Rebuild()
         {
-            if (_initializing || _form == null) return;
-            if (_form.InvokeRequired) { _form.BeginInvoke(new Action(Rebuild)); return; }
+            if (_initializing || _form == null || _form.IsDisposed) return;
+            if (_form.IsHandleCreated && _form.InvokeRequired) { _form.BeginInvoke(new Action(Rebuild)); return; }
 
             if (MainMenu != null)
             {

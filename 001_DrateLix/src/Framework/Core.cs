@@ -48,8 +48,10 @@ namespace Dratara.Vdm.Presentation.Core
             lock (_observers) observers = _observers.ToArray();
             foreach (var observer in observers)
             {
-                if (observer is Control control && control.InvokeRequired)
-                    control.Invoke(new Action(observer.UpdateResource));
+                if (observer is Control control && control.IsDisposed)
+                    continue;
+                if (observer is Control window && window.IsHandleCreated && window.InvokeRequired)
+                    window.BeginInvoke(new Action(observer.UpdateResource));
                 else
                     observer.UpdateResource();
             }
