@@ -80,6 +80,7 @@ namespace Dratara.Infrastructure.Communication.Mqtt.Server
                     .WithoutDefaultEndpoint()
                     .WithEncryptedEndpoint()
                     .WithEncryptedEndpointBoundIPAddress(IPAddress.Parse(_address))
+                    .WithEncryptedEndpointBoundIPV6Address(IPAddress.None)
                     .WithEncryptedEndpointPort(_port)
                     .WithEncryptionCertificate(certificate)
                     .WithEncryptionSslProtocol(SslProtocols.Tls12);
@@ -89,6 +90,7 @@ namespace Dratara.Infrastructure.Communication.Mqtt.Server
 
             return StartServerAsync(new MqttServerOptionsBuilder()
                 .WithDefaultEndpointBoundIPAddress(IPAddress.Parse(_address))
+                .WithDefaultEndpointBoundIPV6Address(IPAddress.None)
                 .WithDefaultEndpoint());
         }
 
