@@ -38,7 +38,8 @@ namespace RVOSDevice
         private readonly Handshake _handshake;
         private readonly object _lock = new object();
         private readonly Dictionary<string, Job> _jobs = new Dictionary<string, Job>();
-        private readonly Dictionary<string, byte[]> _uploads = new Dictionary<string, byte[]>();
+        /// <summary>The configuration file last written, applied by the next decompose.</summary>
+        private byte[] _configurationUpload;
         private readonly SortedDictionary<uint, SubFile> _credentials = new SortedDictionary<uint, SubFile>();
         private readonly SortedDictionary<uint, SubFile> _schedules = new SortedDictionary<uint, SubFile>();
         private SubFile _blacklist = new SubFile { Type = 'B' };
@@ -92,7 +93,7 @@ namespace RVOSDevice
                 else if (path == "/write/blacklist" || path == "/write/schedules" || path == "/write/params")
                     Finish(path + "/status", "write " + path.Substring(7), Apply(data, path == "/write/blacklist" ? 'B' : path == "/write/params" ? 'P' : 'S'));
                 else if (path == "/write/config/data")
-                    _uploads[path] = data;
+                    _configurationUpload = data;
             }
         }
 
@@ -256,7 +257,8 @@ namespace RVOSDevice
 
         private string Decompose()
         {
-            if (!_uploads.TryGetValue("/write/config/data", out var file)) return "E_FILE_ACCESS_OPEN";
+            var file = _configurationUpload;
+            if (file == null) return "E_FILE_ACCESS_OPEN";
             List<SubFile> files;
             try { files = SubFile.ReadAll(OssFile.Decrypt(_settings.Key, file)); }
             catch (Exception exc) { _failureMode = true; return exc is InvalidDataException ? exc.Message : "E_DECOMPOSE"; }

@@ -48,9 +48,10 @@ namespace Dratara.Vdm.Presentation.Core
             lock (_observers) observers = _observers.ToArray();
             foreach (var observer in observers)
             {
-                if (observer is Control control && control.IsDisposed)
+                var window = observer as Control;
+                if (window != null && window.IsDisposed)
                     continue;
-                if (observer is Control window && window.IsHandleCreated && window.InvokeRequired)
+                if (window != null && window.IsHandleCreated && window.InvokeRequired)
                     window.BeginInvoke(new Action(observer.UpdateResource));
                 else
                     observer.UpdateResource();
