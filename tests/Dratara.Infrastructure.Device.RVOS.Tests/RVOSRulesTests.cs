@@ -137,5 +137,15 @@ namespace Dratara.Infrastructure.Device.RVOS.Tests
             privilege.ScheduleNumber = 16;
             Assert.Throws<RVOSCredentialException>(() => privilege.GetBytes());
         }
+
+        [Theory]
+        [InlineData("98765")]
+        [InlineData("77*")]
+        public void CredentialPinOfOddLengthSurvivesSerializeAndDeserialize(string pin)
+        {
+            var credential = new RVOSCredential { Id = 1, PinCode = pin, ValidFrom = new DateTime(2025, 1, 1), ValidTo = new DateTime(2099, 1, 1), Description = "x", AccessPrivileges = new AccessPrivilege[0] };
+            credential.Serialize();
+            Assert.Equal(pin, new RVOSCredential(credential.File).PinCode);
+        }
     }
 }

@@ -142,7 +142,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.Credential
                 foreach (var x in pin)
                 {
                     // Nibbles above 10 end the PIN, and only F is allowed as padding; anything
-                    // from B to E is rejected.
+                    // from B to E is rejected. A low F still keeps the high nibble before it.
                     if ((x >> 4) > 10)
                     {
                         if ((x >> 4) != 15)
@@ -157,6 +157,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.Credential
                         {
                             throw new RVOSCredentialException("Incorrect PIN code format");
                         }
+                        pinStringBuilding.Append((x >> 4) == 10 ? "*" : (x >> 4).ToString());
                         break;
                     }
                     // Nibble A is read back as '*' and ends the PIN, so no digit after a '*' is
