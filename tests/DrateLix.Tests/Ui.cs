@@ -72,24 +72,30 @@ namespace DrateLix.Tests
         }
 
         /// <summary>
-        /// Runs open() (which may show a modal dialog) and, once a visible T is open, act(T) on the
-        /// dialog's own message loop.
+        /// Runs open() (which shows T with ShowDialog) and, once T's modal loop is running, act(T)
+        /// on that loop. Under Mono the dialog is visible, and timers tick, before ShowDialog enters
+        /// its loop; Application.Idle is raised only by a loop that waits for messages.
         /// </summary>
         public static void WithDialog<T>(Action open, Action<T> act) where T : Form
         {
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             var done = false;
+            var looping = false;
+            EventHandler idle = (s, e) => looping |= Application.OpenForms.OfType<T>().Any(f => f.Visible);
+            Application.Idle += idle;
             timer.Tick += (s, e) =>
             {
                 var dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-                if (dialog == null || done) return;
+                if (dialog == null || done || !looping) return;
                 done = true;
                 timer.Stop();
+                Application.Idle -= idle;
                 act(dialog);
             };
             timer.Start();
             open();
             Until(() => done, 5);
+            Application.Idle -= idle;
             timer.Dispose();
             if (!done) throw new InvalidOperationException(typeof(T).Name + " was not shown.");
         }

@@ -320,7 +320,9 @@ namespace Dratara.Presentation.WindowsForms.Common
             Controls.Add(_text);
             Controls.Add(_close);
             CancelButton = _close;
-            _text.LoadFile(rtfFile, RichTextBoxStreamType.RichText);
+            // Loaded with the form: under Mono, text loaded before the box has a handle is
+            // reformatted in the box's own font when the handle is made, and that can throw.
+            Load += (s, e) => _text.LoadFile(rtfFile, RichTextBoxStreamType.RichText);
         }
 
         public string LicensesText => _text.Text;
