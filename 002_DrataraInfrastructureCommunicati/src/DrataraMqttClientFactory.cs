@@ -116,8 +116,7 @@ namespace Dratara.Infrastructure.Communication.Mqtt.Server
                 optionsBuilder.WithTlsOptions(new MqttClientTlsOptions
                 {
                     UseTls = true,
-                    SslProtocol = System.Security.Authentication.SslProtocols.Tls12,
-                    CertificateValidationHandler = x => true
+                    SslProtocol = System.Security.Authentication.SslProtocols.Tls12
                 });
 
             return optionsBuilder;

@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Dratara.Infrastructure.Communication.Mqtt.Server;
 using MQTTnet;
@@ -48,15 +50,40 @@ namespace Dratara.Infrastructure.Communication.Tests
         }
 
         [Fact]
-        public async Task TlsClientConnectsToTheTlsBroker()
+        public async Task TlsClientConnectsToTheTlsBrokerOnceItTrustsItsCertificate()
         {
             var port = FreePort();
             using var broker = new DrataraMqttServer("127.0.0.1", port, useTls: true);
             await broker.StartServerAsync();
 
-            using var client = await new DrataraMqttClientFactory("127.0.0.1", port, "secret", true).ConnectClientAsync();
-            Assert.True(client.IsConnected);
+            var factory = new DrataraMqttClientFactory("127.0.0.1", port, "secret", true);
+            await Assert.ThrowsAnyAsync<Exception>(() => factory.ConnectClientAsync());
+
+            // The broker's certificate is self-signed: the client connects once this user trusts it.
+            using var certificate = await BrokerCertificate(port);
+            using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(certificate);
+            try
+            {
+                using var client = await factory.ConnectClientAsync();
+                Assert.True(client.IsConnected);
+            }
+            finally
+            {
+                store.Remove(certificate);
+            }
             await Assert.ThrowsAnyAsync<Exception>(() => new DrataraMqttClientFactory("127.0.0.1", port, "secret", false).ConnectClientAsync());
+        }
+
+        private static async Task<X509Certificate2> BrokerCertificate(int port)
+        {
+            using var tcp = new TcpClient();
+            await tcp.ConnectAsync(IPAddress.Loopback, port);
+            X509Certificate2 presented = null;
+            using var ssl = new SslStream(tcp.GetStream(), false, (s, certificate, chain, errors) => (presented = new X509Certificate2(certificate)) != null);
+            await ssl.AuthenticateAsClientAsync("127.0.0.1");
+            return presented;
         }
 
         [Fact]
