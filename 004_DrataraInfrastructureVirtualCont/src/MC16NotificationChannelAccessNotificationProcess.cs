@@ -58,9 +58,9 @@ namespace Dratara.Infrastructure.VirtualController.Elevator.CallInterface
         }
 
         /// <summary>
-        /// Runs as async void on the client's event thread, so the rethrow below goes to the
-        /// synchronization context or thread pool, not to the caller. Messages other than
-        /// AccessNotificationMessage are ignored.
+        /// Runs as async void on the client's event thread, where an exception would reach the
+        /// synchronization context or thread pool, not the caller; so a processing error is only
+        /// logged. Messages other than AccessNotificationMessage are ignored.
         /// </summary>
         private async void NotificationClientMessageReceived(object sender, INotificationMessage notificationMessage)
         {
@@ -95,7 +95,6 @@ namespace Dratara.Infrastructure.VirtualController.Elevator.CallInterface
             catch (Exception e)
             {
                 _logger.Error("Message processing error: " + e.Message);
-                throw;
             }
             
             // Check and record happen under one lock so two copies arriving at once cannot both
@@ -104,6 +103,7 @@ namespace Dratara.Infrastructure.VirtualController.Elevator.CallInterface
             async Task<bool> IsDuplicatedRequestAsync()
             {
                 string sourceAddress = null;
+                var lockTaken = false;
 
                 try
                 {
@@ -113,6 +113,7 @@ namespace Dratara.Infrastructure.VirtualController.Elevator.CallInterface
                     $"TTI: {accessGrantedNotificationFrame.TransmissionTransactionId}. EventTag: {accessGrantedNotificationFrame.EventTag}");
 
                     await _messagesLock.WaitAsync(_cancellationToken);
+                    lockTaken = true;
 
                     if (!IsDuplicatedRequest(sourceAddress, accessGrantedNotificationFrame))
                     {
@@ -140,9 +141,12 @@ namespace Dratara.Infrastructure.VirtualController.Elevator.CallInterface
                 }
                 finally
                 {
-                    // Runs even when WaitAsync was cancelled and the lock was never taken, which
-                    // releases a slot this call does not own.
-                    _messagesLock.Release();
+                    // Releases only a lock this call took: a cancelled WaitAsync, or an error
+                    // before it, leaves the lock to its owner.
+                    if (lockTaken)
+                    {
+                        _messagesLock.Release();
+                    }
                 }
 
                 return true;

@@ -64,7 +64,12 @@ namespace Dratara.Infrastructure.VirtualController.Tests
             var (logger, memory) = MemoryLogger("mc16");
             var process = new MC16NotificationChannelAccessNotificationProcess(new NotificationChannelClient(), "MC16NotificationPort", Settings("127.0.0.1", "1", port.ToString()), logger);
             var raised = new ConcurrentQueue<AccessData>();
-            process.AccessDataAsync += e => { raised.Enqueue(e.Data); return Task.CompletedTask; };
+            process.AccessDataAsync += e =>
+            {
+                raised.Enqueue(e.Data);
+                // A failing subscriber is logged; the process keeps handling notifications.
+                return raised.Count == 1 ? Task.FromException(new InvalidOperationException("subscriber failed")) : Task.CompletedTask;
+            };
             process.StartAsync();
 
             using (var device = new UdpClient())
@@ -80,6 +85,7 @@ namespace Dratara.Infrastructure.VirtualController.Tests
             Assert.True(raised.TryPeek(out var first));
             Assert.Equal((3, 1001, true, false), (first.PointID, first.CredentialID, first.Granted, first.UnknownCredential));
             Assert.Contains(memory.Logs, l => l.StartsWith("Warn|Duplicated request.") && l.Contains("TransactionID: 1. RetransmissionNumber: 1"));
+            Assert.Contains("Error|Message processing error: subscriber failed", memory.Logs);
         }
 
         [Fact]
