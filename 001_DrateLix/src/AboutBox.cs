@@ -40,7 +40,7 @@ namespace DrateLix
                 linkOpenSourceLicenses.Text = Resources.AboutViewLocalization.LinkAboutOpenSourceLicenses;
                 // The click handler opens the href value it receives as e.Link; the inner text is
                 // only what is displayed.
-                linkCompanyWebsite.Text = "<href=www.dratara.example>dratara.example</href>";
+                linkCompanyWebsite.Text = "<href=https://www.dratara.example>dratara.example</href>";
 
             }
             catch (Exception exception)
@@ -79,7 +79,15 @@ namespace DrateLix
         private void linkCompanyWebsite_HyperlinkClick(object sender, DevExpress.Utils.HyperlinkClickEventArgs e)
         {
             linkCompanyWebsite.LinkVisited = true;
-            System.Diagnostics.Process.Start(e.Link);
+            // The shell opens the link in the browser; a system that cannot open it is logged.
+            try
+            {
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(e.Link) { UseShellExecute = true });
+            }
+            catch (Exception exception)
+            {
+                _logger.Error(exception.Message);
+            }
         }
     }
 }

@@ -55,7 +55,7 @@ namespace DrateLix
 
         private void MenuItemFirmwareUpdateClick(object sender, ItemClickEventArgs e)
         {
-            FirmwareUpdateView firmwareUpdateView = new FirmwareUpdateView();
+            using FirmwareUpdateView firmwareUpdateView = new FirmwareUpdateView();
             firmwareUpdateView.ShowDialog();
         }
 
@@ -126,7 +126,7 @@ namespace DrateLix
 
             }
 
-            SelectDevice deviceSelector = new SelectDevice();
+            using SelectDevice deviceSelector = new SelectDevice();
             if (deviceSelector.ShowDialog(this) == DialogResult.OK)
             {
                 // The events handler must be set before DeviceConnected is raised, or the ?. call

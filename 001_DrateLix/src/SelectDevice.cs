@@ -269,7 +269,7 @@ namespace DrateLix
 
         private void ShowRSCommunicationMessage()
         {
-            var rsMessage = new RSCommunicationMessageView();
+            using var rsMessage = new RSCommunicationMessageView();
             rsMessage.ShowDialog();
         }
 
@@ -289,6 +289,8 @@ namespace DrateLix
         {
             if (_currentConnectionParametersEdit is UserControl ctrl)
             {
+                // The previous editor is disposed, not only removed, so its handles are freed.
+                foreach (var oldControl in panelConnectionParametersEdit.Controls.Cast<Control>().ToArray()) oldControl.Dispose();
                 panelConnectionParametersEdit.Controls.Clear();
                 panelConnectionParametersEdit.Controls.Add(ctrl);
                 ctrl.Dock = DockStyle.Fill;

@@ -60,7 +60,11 @@ namespace DrateLix.Tests
                     Assert.Equal(new[] { "DrateLix", "v1.0.0.0", "Dratara", "Copyright © Dratara 2026" },
                         new[] { "lblAppName", "lblProductVersion", "lblCompanyName", "lblCopyright" }.Select(name => Ui.Find<LabelControl>(about, name).Text));
                     var website = Ui.Find<HyperlinkLabelControl>(about, "linkCompanyWebsite");
-                    Assert.Equal(("dratara.example", "www.dratara.example"), (website.Text, (string)website.Links[0].LinkData));
+                    Assert.Equal(("dratara.example", "https://www.dratara.example"), (website.Text, (string)website.Links[0].LinkData));
+                    // Opening the site goes to the shell; where it can't, the About box stays up.
+                    typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(website, new object[] { new LinkLabelLinkClickedEventArgs(website.Links[0]) });
+                    Assert.True(website.LinkVisited && about.Visible);
                     Ui.WithDialog<OpenSourceLicensesView>(() => Ui.Click(Ui.Find<HyperlinkLabelControl>(about, "linkOpenSourceLicenses")), licences =>
                     {
                         Assert.Contains("NLog - BSD 3-Clause License", licences.LicensesText);
