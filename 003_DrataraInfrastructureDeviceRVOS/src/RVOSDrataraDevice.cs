@@ -187,11 +187,11 @@ namespace Dratara.Infrastructure.Device.RVOS
         }
 
         /// <summary>
-        /// This throws if Connect has not created the client. Dispose calls this method too.
+        /// This does nothing if Connect has not created the client. Dispose calls this method too.
         /// </summary>
         public void Disconnect()
         {
-            _rvosClient.Disconnect();
+            _rvosClient?.Disconnect();
         }
 
         private void _rvosClient_FileTransferProgressChanged(object sender, FileTransferProgressChangedEventArgs e)
@@ -437,8 +437,8 @@ namespace Dratara.Infrastructure.Device.RVOS
                 configuration.IV = CreateIV();
                 configuration.Key = _key;
 
-                // The reply to the upload itself is not checked. Only the status from the
-                // following command decides the outcome.
+                // The reply to the upload itself is not read: a failed upload throws, and
+                // otherwise the status from the following command decides the outcome.
                 SendWithLock(new RVOSCommandFrame(_authentication, RVOSCommand.SET_CONFIGURATION, configuration.GetEncryptedBytesWithHeader));
 
                 JsonRVOSResponse response = SendWithLock(new RVOSCommandFrame(_authentication, RVOSCommand.DECOMPOSE_CONFIGURATION)) as JsonRVOSResponse;
@@ -462,8 +462,8 @@ namespace Dratara.Infrastructure.Device.RVOS
         }
 
         /// <summary>
-        /// The upload's reply is ignored. Success is judged from SET_CREDENTIAL_STATUS, which is
-        /// polled while it reports PROCESSING.
+        /// The upload's reply is not read, but a failed upload throws. Success is judged from
+        /// SET_CREDENTIAL_STATUS, which is polled while it reports PROCESSING.
         /// </summary>
         public bool SetCredential(RVOSCredential credential)
         {
@@ -830,10 +830,6 @@ namespace Dratara.Infrastructure.Device.RVOS
             return presenceCount;
         }
 
-        /// <summary>
-        /// Failures here are logged but not rethrown, so this method returns true even when the
-        /// device rejects the value.
-        /// </summary>
         public bool SetLocalAttendanceZonePresenceCount(uint count)
         {
             string command = $"03{count, 4:x4}";
@@ -849,6 +845,7 @@ namespace Dratara.Infrastructure.Device.RVOS
             catch (Exception ex)
             {
                 _logger.Error($"SetLocalAttendanceZonePresenceCount() => {ex.Message}");
+                throw;
             }
             return true;
         }
@@ -893,12 +890,9 @@ namespace Dratara.Infrastructure.Device.RVOS
             return isArmed;
         }
 
-        /// <summary>
-        /// The accessDoorNumber argument is not included in the command; only opcode "06" is sent.
-        /// </summary>
         public bool IsInterlockOccupied(uint accessDoorNumber)
         {
-            string command = $"06";
+            string command = $"06{accessDoorNumber:x2}";
             bool isOccupied;
             try
             {
@@ -1238,11 +1232,9 @@ namespace Dratara.Infrastructure.Device.RVOS
                         {
                             eventLogEntries.AddRange(eventLog.Entries);
                         }
-                        // Progress is the current file number as a percentage of the last file
-                        // number, so it reaches 100 on the last file. Because this is only reached
-                        // when fileIndexEnd > fileIndexStart, fileIndexEnd is at least 1 here and
-                        // the division cannot be by zero.
-                        InvokeEventLogReadProgressChanged((int)((eventIndex * 100) / fileIndexEnd));
+                        // Progress is the share of the range's files read so far, so it reaches 100
+                        // on the last file; filesToReadCount is at least 2 here.
+                        InvokeEventLogReadProgressChanged((int)(((eventIndex - fileIndexStart + 1) * 100) / filesToReadCount));
                     }
                 }
             }

@@ -78,14 +78,14 @@ namespace RVOSDevice
             }
         }
 
-        /// <summary>A STOR of a path: the device keeps what it was sent.</summary>
+        /// <summary>A STOR of a path: the device keeps what it was sent, and refuses a path it can't authorize.</summary>
         public void Store(string rawPath, byte[] data)
         {
             lock (_lock)
             {
                 var path = Authorize(rawPath);
                 CommandHandled?.Invoke("STOR " + (path ?? rawPath));
-                if (path == null) return;
+                if (path == null) throw new IOException("E_FILE_PATH");
                 if (path == "/write/firmware")
                     Firmware = data;
                 else if (path.StartsWith("/write/user"))
@@ -207,7 +207,7 @@ namespace RVOSDevice
                     return Status("SUCCESS", 100, "api", null);
                 case 0x04: return Json(new { armed = _blockedDoors.Count > 0 });
                 case 0x05: return Json(new { armed = _blockedDoors.Contains(Arg(2, 2)) });
-                case 0x06: return Json(new { occupied = _officeDoors.Count > 0 });
+                case 0x06: return Json(new { occupied = _officeDoors.Contains(Arg(2, 2)) });
                 case 0x07: return Json(new { failure = _failureMode });
                 case 0x08:
                     _lastLogins.TryGetValue(Arg(2, 4), out var login);

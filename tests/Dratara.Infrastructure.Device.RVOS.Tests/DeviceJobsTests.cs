@@ -32,6 +32,8 @@ namespace Dratara.Infrastructure.Device.RVOS.Tests
             using var device = _fixture.Connect(Enumerable.Repeat((byte)1, 16).ToArray(), authenticate: false);
             Assert.False(device.Authenticate());
             Assert.ThrowsAny<Exception>(() => device.GetVersion());
+            Assert.ThrowsAny<Exception>(() => device.SetLocalAttendanceZonePresenceCount(3));
+            Assert.ThrowsAny<Exception>(() => device.SendFirmware(new byte[] { 1, 2, 3 }));
         }
 
         private static RVOSCredential Credential(uint index, uint cardId, string description) => new RVOSCredential
@@ -173,6 +175,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Tests
 
             Assert.True(device.EnterAccessDoorToOfficeMode(1));
             Assert.True(device.IsInterlockOccupied(1));
+            Assert.False(device.IsInterlockOccupied(2));
             Assert.True(device.LeaveAccessDoorFromOfficeMode(1));
             Assert.False(device.IsInterlockOccupied(1));
             Assert.True(device.SetVirtualInput(1, 5) && device.ClearVirtualInput(1, 5));
@@ -200,9 +203,13 @@ namespace Dratara.Infrastructure.Device.RVOS.Tests
         public void ListenerIsNotifiedWhenTheLogGrows()
         {
             var listener = new RVOSListener();
+            var second = new RVOSListener();
             var received = new List<EventNotificationMessage>();
             listener.MessageReceived += (s, m) => { lock (received) received.Add(m); };
+            second.MessageReceived += (s, m) => { lock (received) received.Add(m); };
             listener.StartListening(_fixture.Settings.NotifyPort);
+            // Listeners share the port.
+            second.StartListening(_fixture.Settings.NotifyPort);
             try
             {
                 Thread.Sleep(200);
@@ -217,6 +224,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Tests
             finally
             {
                 listener.Dispose();
+                second.Dispose();
             }
         }
     }

@@ -1,13 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using Dratara.Infrastructure.Device.RVOS.Communication.Objects.EventLog;
 using Dratara.Infrastructure.Device.RVOS.Frame;
 using Dratara.Infrastructure.Device.RVOS.Frame.Command;
 using Dratara.Infrastructure.Device.RVOS.Frame.Command.Enumerations;
 using Dratara.Infrastructure.Device.RVOS.Frame.Response;
 using Dratara.Infrastructure.Device.RVOS.Frame.Response.Frame;
 using Dratara.Infrastructure.Device.RVOS.Objects;
+using Dratara.Infrastructure.Device.RVOS.Objects.Blacklist;
 using Dratara.Infrastructure.Device.RVOS.Objects.Credential;
 using Dratara.Infrastructure.Device.RVOS.Utils;
 using Xunit;
@@ -111,6 +114,25 @@ namespace Dratara.Infrastructure.Device.RVOS.Tests
             Assert.True(response.IsValid());
             Assert.Equal(iv, response.IV);
             Assert.Equal(file.Skip(32).ToArray(), response.Response);
+            Assert.InRange((DateTime.Now - response.FileCreationDate).TotalMinutes, 0, 2);
+        }
+
+        [Fact]
+        public void EventRecordsAndSubfileHeadersAreDecoded()
+        {
+            byte[] Record(byte eventId, byte info, byte sourceData) => new byte[] { 0, 0, 0, 0, 1, 0, eventId, info, 0, 0, sourceData, 0, 0, 0, 0, 0 };
+            var entry = new RVOSEventLogEntry(Record(0x05, 0x06, 0x23));
+            Assert.Equal((RVOSEventLogEntry.RVOSEventLogEventSourceType.FUNCTION_KEY_LONG_PRESS, 3), (entry.SourceType, entry.SourceIndex));
+            Assert.Equal(RVOSEventLogEntry.RVOSEventLogInternalError.INTERR_CARD_UPDATE_WRONG_TYPE, entry.InternalError);
+            Assert.NotEqual(entry.InternalError, new RVOSEventLogEntry(Record(0x05, 0x07, 0)).InternalError);
+
+            Assert.Equal(3u, new RVOSFile(new byte[] { (byte)'S', 0, 0, 0x03, 1, 0, 0, 0, 0xff }).Index);
+
+            var written = new RVOSBlacklist { Key = Key, IV = new byte[16], Entries = new List<RVOSBlacklistEntry> { new RVOSBlacklistEntry { Id = 777, ExpiryTime = new DateTime(2099, 1, 2, 3, 4, 0) } } };
+            var read = new RVOSBlacklist { Key = Key, IV = new byte[16] };
+            read.Decrypt(written.GetEncryptedBytes);
+            read.Decrypt(written.GetEncryptedBytes);
+            Assert.Equal(777u, read.Entries.Single().Id);
         }
 
         private static byte[] DecryptWith(byte[] iv, byte[] data)
@@ -146,6 +168,9 @@ namespace Dratara.Infrastructure.Device.RVOS.Tests
             var credential = new RVOSCredential { Id = 1, PinCode = pin, ValidFrom = new DateTime(2025, 1, 1), ValidTo = new DateTime(2099, 1, 1), Description = "x", AccessPrivileges = new AccessPrivilege[0] };
             credential.Serialize();
             Assert.Equal(pin, new RVOSCredential(credential.File).PinCode);
+
+            credential.PinCode = "123456789012345678";
+            Assert.Throws<RVOSCredentialException>(() => credential.Serialize());
         }
     }
 }

@@ -103,14 +103,19 @@ namespace Dratara.Infrastructure.Device.RVOS.Client
                         try
                         {
                             var status = _ftp.UploadBytes(command.Payload, command.Path);
+                            if (status != FtpStatus.Success)
+                            {
+                                throw new RVOSDrataraDeviceException($"Upload to {command.Path} failed: {status}");
+                            }
 
-                            // Store commands always return null, whether they succeed or fail, so
-                            // null does not mean failure.
+                            // A store command returns null once the upload succeeded; a failed
+                            // upload throws.
                             return null;
                         }
                         catch (Exception exc)
                         {
                             _logger.Trace("SendCommand => " + exc.Message);
+                            throw;
                         }
                     }
                     break;
@@ -123,7 +128,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Client
 
         public void Dispose()
         {
-            _ftp.Disconnect();
+            _ftp.Dispose();
         }
 
         public void Disconnect()

@@ -72,6 +72,10 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects
                 // Rethrowing with "throw ex" resets the stack trace to this line.
                 throw ex;
             }
+            finally
+            {
+                document.Dispose();
+            }
         }
     }
 

@@ -140,9 +140,9 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects
                     else if (header[0] == 'S')
                     {
                         Type = RVOSFileType.SCHEDULES;
-                        // Reads header byte 1 into a local that is never stored in Index; the
-                        // writer puts the schedule index in byte 3.
-                        index = RVOSUtils.BCDToDecimal(header[1]);
+                        // The writer puts the schedule index in header byte 3.
+                        index = RVOSUtils.BCDToDecimal(header[3]);
+                        Index = index;
                     }
                     else if (header[0] == 'B')
                     {

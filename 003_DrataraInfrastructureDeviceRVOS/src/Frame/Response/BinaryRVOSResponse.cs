@@ -47,7 +47,9 @@ namespace Dratara.Infrastructure.Device.RVOS.Frame.Response
 
         private void GetFileCreationDate()
         {
-            _fileCreationDate = new DateTime(_response[11] + 2000, _response[12], _response[13], _response[14], _response[15], 0);
+            // The header holds year-2000, month, day, hour and minute, each in BCD.
+            _fileCreationDate = new DateTime(RVOSUtils.BCDToDecimal(_response[11]) + 2000, RVOSUtils.BCDToDecimal(_response[12]),
+                RVOSUtils.BCDToDecimal(_response[13]), RVOSUtils.BCDToDecimal(_response[14]), RVOSUtils.BCDToDecimal(_response[15]), 0);
         }
 
         public DateTime FileCreationDate => _fileCreationDate;
@@ -57,6 +59,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Frame.Response
             _response = resposeBytes;
             _isValid = ValidateFileType() && ValidateHeaderChecksum() && ValidatePayloadChecksum();
             _iv = _response.Skip(16).Take(16).ToArray();
+            GetFileCreationDate();
         }
 
         public byte[] IV => _iv;

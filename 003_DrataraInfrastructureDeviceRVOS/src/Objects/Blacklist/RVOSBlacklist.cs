@@ -82,6 +82,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.Blacklist
         {
             DecryptData(bytes);
             File = new RVOSFile(PlainData);
+            Entries = new List<RVOSBlacklistEntry>();
             Deserialize();
         }
 

@@ -70,6 +70,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.Credential
                     // digits; a PIN longer than 16 characters or with non-hex characters fails and
                     // is reported as a format error.
                     string pinFormatted  = PinCode.Replace('*', 'a').PadRight(16, 'f');
+                    if (pinFormatted.Length > 16) throw new FormatException();
                     // Each pair of characters becomes one byte read as hex, so the padded PIN
                     // "1234a" becomes "1234afffffffffff" and then the 8 bytes 12 34 AF FF FF FF FF
                     // FF.

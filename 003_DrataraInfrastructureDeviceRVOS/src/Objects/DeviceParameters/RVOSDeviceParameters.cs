@@ -100,9 +100,10 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.DeviceParameters
         public void Decrypt(byte[] bytes)
         {
             DecryptData(bytes);
-            // The decrypted plain data is parsed as a complete file, so the previous File and its
-            // Type are replaced.
+            // The decrypted plain data is parsed as a complete file, so the previous File, its
+            // Type and the parameters read before are replaced.
             File = new RVOSFile(PlainData);
+            Parameters = new List<Parameter>();
             Deserialize();
         }
 
@@ -165,9 +166,9 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.DeviceParameters
 
         public Parameter(string keyValueString)
         {
-            // Only the first two parts are kept, so "A=1=2" loses "=2", and a string with no '='
-            // throws IndexOutOfRangeException at arr[1].
-            var arr = keyValueString.Split('=');
+            // The key ends at the first '=', so "A=1=2" has the value "1=2", and a string with no
+            // '=' throws IndexOutOfRangeException at arr[1].
+            var arr = keyValueString.Split(new[] { '=' }, 2);
             Key = arr[0];
             Value = arr[1];
         }

@@ -81,8 +81,10 @@ namespace Dratara.Infrastructure.Device.RVOS.Communication.EventObserver.Listene
         /// </summary>
         public EventNotificationMessage(byte[] receivedBytes)
         {
-            JsonDocument document = JsonDocument.Parse(receivedBytes);
-            EventNotificationMessageParse(document);
+            using (JsonDocument document = JsonDocument.Parse(receivedBytes))
+            {
+                EventNotificationMessageParse(document);
+            }
         }
         public override string ToString()
         {

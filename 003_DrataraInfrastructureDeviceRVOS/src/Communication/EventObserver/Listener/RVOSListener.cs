@@ -41,7 +41,9 @@ namespace Dratara.Infrastructure.Device.RVOS.Communication.EventObserver.Listene
             // This is reset so that a socket disposal from an earlier Dispose is not mistaken for
             // the current run.
             _disposing = false;
-            UdpClient = new UdpClient(new IPEndPoint(IPAddress.Any, remotePort))
+            // The address-reuse options are set before the socket is bound, so that other
+            // listeners can share the port.
+            UdpClient = new UdpClient()
             {
                 Client =
                 {
@@ -55,6 +57,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Communication.EventObserver.Listene
 
             UdpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             UdpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ExclusiveAddressUse, false);
+            UdpClient.Client.Bind(new IPEndPoint(IPAddress.Any, remotePort));
 
             Logger.Info($"NotificationChannel start listening on: {remotePort}");
 

@@ -195,10 +195,11 @@ namespace Dratara.Infrastructure.Device.RVOS.Communication.Objects.EventLog
                     }
 
                     _eventSource = (RVOSEventLogEventSource)eventSource;
-                    // The upper four bits of the source data byte hold the source type. For
-                    // example, 0x23 shifted right by 4 gives 2, which is FUNCTION_KEY_LONG_PRESS.
+                    // The upper four bits of the source data byte hold the source type and the
+                    // lower four the source index. For example, 0x23 gives type 2, which is
+                    // FUNCTION_KEY_LONG_PRESS, and index 3.
                     _sourceType = (RVOSEventLogEventSourceType)((sourceData >> 4) & 0xFF);
-                    _sourceIndex = (sourceData & 0xFFFF);
+                    _sourceIndex = (sourceData & 0x0F);
                     _credentialId = credentialId;
                 }
             }
@@ -551,7 +552,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Communication.Objects.EventLog
             ///<summary>
             /// Nesprávny typ read disturbance – rôzne od 0xFE 
             ///</summary>
-            INTERR_CARD_UPDATE_WRONG_TYPE = 0x07,
+            INTERR_CARD_UPDATE_WRONG_TYPE = 0x06,
 
             ///<summary>
             /// Nesprávne pole update_request, update_flag, CredentialData 
