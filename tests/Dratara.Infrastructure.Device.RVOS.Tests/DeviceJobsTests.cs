@@ -205,8 +205,9 @@ namespace Dratara.Infrastructure.Device.RVOS.Tests
             var listener = new RVOSListener();
             var second = new RVOSListener();
             var received = new List<EventNotificationMessage>();
-            listener.MessageReceived += (s, m) => { lock (received) received.Add(m); };
-            second.MessageReceived += (s, m) => { lock (received) received.Add(m); };
+            EventHandler<EventNotificationMessage> record = (s, m) => { lock (received) received.Add(m); };
+            listener.MessageReceived += record;
+            second.MessageReceived += record;
             listener.StartListening(_fixture.Settings.NotifyPort);
             // Listeners share the port.
             second.StartListening(_fixture.Settings.NotifyPort);
