@@ -220,8 +220,7 @@ namespace Dratara.Infrastructure.Device.RVOS
                 string intAuthValue = _authentication.GetInternalAuthenticationValue();
                 response = SendWithLock(new RVOSCommandFrame(_authentication, RVOSCommand.COMMAND_AUTHENTICATE_INTERNAL, intAuthValue)) as JsonRVOSResponse;
                 string @int = response.Document.RootElement.GetProperty("int").GetString();
-                bool result = _authentication.VerifyInternalAuthentication(@int);
-                return result;
+                return _authentication.VerifyInternalAuthentication(@int);
             }
             catch (Exception ex)
             {
@@ -648,7 +647,6 @@ namespace Dratara.Infrastructure.Device.RVOS
                 // The bus device list is fetched directly, with no preparation step.
                 // SearchBusDevices is expected to have populated it.
                 var response = SendWithLock(new RVOSCommandFrame(_authentication, RVOSCommand.COMMAND_GET_DEVICES)) as BinaryRVOSResponse;
-                var configuration = new RVOSConfiguration();
                 RVOSBusDevices busDevices = new RVOSBusDevices();
                 busDevices.IV = response.IV;
                 busDevices.Key = _key;
@@ -1104,7 +1102,7 @@ namespace Dratara.Infrastructure.Device.RVOS
                 JsonRVOSResponse response = SendWithLock(
                     new RVOSCommandFrame(_authentication, RVOSCommand.COMMAND_EVENTLOG_DETAILS))
                 as JsonRVOSResponse;
-                var entityNotificationMessage = new EventNotificationMessage(response.Document);
+                var eventNotificationMessage = new EventNotificationMessage(response.Document);
 
                 uint firstEventIndex = firstIndex;
                 uint lastEventIndex = lastIndex;
@@ -1119,13 +1117,13 @@ namespace Dratara.Infrastructure.Device.RVOS
                 // many times the log buffer has wrapped, and Head is the write position inside the
                 // current buffer. For example, with MaxEvents 1000, Index 2 and Head 37, the
                 // newest index is 2037 and both requested bounds must be at or below it.
-                if (firstIndex > entityNotificationMessage.Index * entityNotificationMessage.MaxEvents + entityNotificationMessage.Head)
+                if (firstIndex > eventNotificationMessage.Index * eventNotificationMessage.MaxEvents + eventNotificationMessage.Head)
                 {
                     throw new RVOSDrataraDeviceException(
                     "Selected event first index value is higher than current index value");
                 }
 
-                if (lastIndex > entityNotificationMessage.Index * entityNotificationMessage.MaxEvents + entityNotificationMessage.Head)
+                if (lastIndex > eventNotificationMessage.Index * eventNotificationMessage.MaxEvents + eventNotificationMessage.Head)
                 {
                     throw new RVOSDrataraDeviceException(
                     "Selected event last index value is higher than current index value");
@@ -1134,13 +1132,13 @@ namespace Dratara.Infrastructure.Device.RVOS
                 // Once the buffer has wrapped (Index > 0), every event below Index * MaxEvents has
                 // been overwritten. With MaxEvents 1000 and Index 2, indexes below 2000 can no
                 // longer be read and are rejected here.
-                if (entityNotificationMessage.Index > 0 && firstIndex < entityNotificationMessage.Index * entityNotificationMessage.MaxEvents)
+                if (eventNotificationMessage.Index > 0 && firstIndex < eventNotificationMessage.Index * eventNotificationMessage.MaxEvents)
                 {
                     throw new RVOSDrataraDeviceException(
                     "Selected first event index value is lower than oldest event index value");
                 }
 
-                if (entityNotificationMessage.Index > 0 && lastIndex < entityNotificationMessage.Index * entityNotificationMessage.MaxEvents)
+                if (eventNotificationMessage.Index > 0 && lastIndex < eventNotificationMessage.Index * eventNotificationMessage.MaxEvents)
                 {
                     throw new RVOSDrataraDeviceException(
                         "Selected last event index value is lower than oldest event index value");
@@ -1150,20 +1148,20 @@ namespace Dratara.Infrastructure.Device.RVOS
                 // For example, with MaxEvents 1000 and Index 2, the absolute range 2010..2037
                 // becomes 10..37. When Index is 0, absolute and buffer positions are the same, so
                 // no shift is applied.
-                if (entityNotificationMessage.Index > 0)
+                if (eventNotificationMessage.Index > 0)
                 {
                     // update event indexes
-                    firstEventIndex = (uint)(firstIndex - entityNotificationMessage.Index * entityNotificationMessage.MaxEvents);
-                    lastEventIndex = (uint)(lastIndex - entityNotificationMessage.Index * entityNotificationMessage.MaxEvents);
+                    firstEventIndex = (uint)(firstIndex - eventNotificationMessage.Index * eventNotificationMessage.MaxEvents);
+                    lastEventIndex = (uint)(lastIndex - eventNotificationMessage.Index * eventNotificationMessage.MaxEvents);
                 }
 
                 // determine file ids to read
-                var fileIndexStart = (uint)(firstEventIndex / entityNotificationMessage.EventEntriesPerFile);
-                var fileIndexEnd = (uint)(lastEventIndex / entityNotificationMessage.EventEntriesPerFile);
+                var fileIndexStart = (uint)(firstEventIndex / eventNotificationMessage.EventEntriesPerFile);
+                var fileIndexEnd = (uint)(lastEventIndex / eventNotificationMessage.EventEntriesPerFile);
 
                 // determine indexes of the first and the last event log entry to read
-                var eventEntriesIndexStart = (uint)(firstEventIndex % entityNotificationMessage.EventEntriesPerFile);
-                var eventEntriesIndexEnd = (uint)(lastEventIndex % entityNotificationMessage.EventEntriesPerFile);
+                var eventEntriesIndexStart = (uint)(firstEventIndex % eventNotificationMessage.EventEntriesPerFile);
+                var eventEntriesIndexEnd = (uint)(lastEventIndex % eventNotificationMessage.EventEntriesPerFile);
 
                 // This count is never zero because firstIndex <= lastIndex was checked above, so
                 // fileIndexEnd >= fileIndexStart.

@@ -51,12 +51,12 @@ namespace Dratara.Infrastructure.VirtualController.Elevator.CallInterface
             try
             {
                 // Get master rights
-                var result = false;
+                var masterException = false;
                 if (VirtualControllerDataCache.Instance.GetAccessCredentials().ContainsKey(credentialId))
-                    result = VirtualControllerDataCache.Instance.GetAccessCredentials()[credentialId].MasterException;
+                    masterException = VirtualControllerDataCache.Instance.GetAccessCredentials()[credentialId].MasterException;
 
                 // A master credential gets every pair, even where rights or rules would deny it.
-                if (result)
+                if (masterException)
                 {
                     return GetAllAuthorizedObjectsWithParameters(virtualControllerId);
                 }

@@ -6,16 +6,16 @@ namespace Dratara.Infrastructure.VirtualController.Elevator.CallInterface
     public class AuthorizedObject
     {
         private readonly int _objectId;
-        private readonly int _parameterParameterValue;
+        private readonly int _parameterValue;
 
-        public AuthorizedObject(int objectId, int parameterParameterValue)
+        public AuthorizedObject(int objectId, int parameterValue)
         {
             _objectId = objectId;
-            _parameterParameterValue = parameterParameterValue;
+            _parameterValue = parameterValue;
         }
 
         public int ObjectId => _objectId;
 
-        public int ParameterValue => _parameterParameterValue;
+        public int ParameterValue => _parameterValue;
     }
 }

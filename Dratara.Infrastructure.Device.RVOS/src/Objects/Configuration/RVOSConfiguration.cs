@@ -41,12 +41,12 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.Configuration
                 foreach (var el in Credentials)
                 {
                     _numberOfFiles++;
-                    var credeential = el.GetBytes;
-                    var contentSize = credeential.Length;
+                    var credential = el.GetBytes;
+                    var contentSize = credential.Length;
                     // Each file is padded with zeros up to a multiple of 16; a 37-byte file gets
                     // 11 padding bytes, and one of 48 bytes gets none.
                     int mod = 16 - (contentSize % 16);
-                    bw.Write(credeential);
+                    bw.Write(credential);
                     bw.Write(new byte[mod == 16 ? 0 : mod]);
                 }
                 // The blacklist and parameters are always written exactly once, so Blacklist and

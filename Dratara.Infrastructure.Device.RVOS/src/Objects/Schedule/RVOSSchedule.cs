@@ -180,8 +180,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.Schedule
             rVOSObject.Key = key;
 
             // The file count is the number of schedules written.
-            var b = rVOSObject.EncryptAndAddFileHeader(index);
-            return b;
+            return rVOSObject.EncryptAndAddFileHeader(index);
         }
     }
 }

@@ -64,8 +64,6 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.Schedule
                     {
                         bw.Write(p.GetBytes());
                     }
-                    // The empty filler length uses MaximumNumberOfTimerPeriodsPerDay, which is 4
-                    // and matches the 4-byte period size.
                     for (int i = 0;i < MaximumNumberOfTimerPeriodsPerDay - TimePeriods.Count; i++)
                     {
                         bw.Write(GetTimePeriodEmptyBytes);
@@ -125,7 +123,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Objects.Schedule
         {
             get
             {
-                return Enumerable.Repeat((byte)0xff, RVOSScheduleEntry.MaximumNumberOfTimerPeriodsPerDay).ToArray();
+                return Enumerable.Repeat((byte)0xff, ScheduleTimePeriod.GetScheduleTimeSize).ToArray();
             }
         }
     }
