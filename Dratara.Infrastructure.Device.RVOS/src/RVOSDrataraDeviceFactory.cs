@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text.RegularExpressions;
+using Dratara.Infrastructure.Device.RVOS.Frame;
 
 namespace Dratara.Infrastructure.Device.RVOS
 {
@@ -36,14 +36,6 @@ namespace Dratara.Infrastructure.Device.RVOS
                 throw new RVOSDrataraDeviceException("The key is 32 hexadecimal digits.");
         }
 
-        public byte[] KeyBytes()
-        {
-            var bytes = new byte[Key.Length / 2];
-            for (var i = 0; i < bytes.Length; i++)
-                bytes[i] = byte.Parse(Key.Substring(i * 2, 2), NumberStyles.HexNumber);
-            return bytes;
-        }
-
         public override string ToString() => $"{Address}:{Port}";
     }
 
@@ -65,7 +57,7 @@ namespace Dratara.Infrastructure.Device.RVOS
         public IDrataraDevice Make(IConnectionParameters connectionParameters)
         {
             var parameters = (RVOSConnectionParameters)connectionParameters;
-            return new RVOSDrataraDevice(parameters.Address, parameters.Port, parameters.User, parameters.Password, parameters.KeyBytes());
+            return new RVOSDrataraDevice(parameters.Address, parameters.Port, parameters.User, parameters.Password, RVOSAuthentication.StringToByteArray(parameters.Key));
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Dratara.Infrastructure.Device.RVOS.Frame
             _rnd.GetBytes(_rndK1);
         }
 
-        private static byte[] StringToByteArray(string hex)
+        internal static byte[] StringToByteArray(string hex)
         {
             int bytesCount = hex.Length;
             byte[] data = new byte[bytesCount / 2];
