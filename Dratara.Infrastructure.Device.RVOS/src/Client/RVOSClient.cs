@@ -118,7 +118,6 @@ namespace Dratara.Infrastructure.Device.RVOS.Client
                             throw;
                         }
                     }
-                    break;
             }
 
             return null;
